@@ -270,7 +270,7 @@ namespace KC200H_Konfigurasyon
                     {
                         MainForm.Form1P = new Form1();
                         FormHideStat = true;
-                        MainForm.Form1P.ShowDialog();
+                        this.Invoke((MethodInvoker)delegate { MainForm.Form1P.ShowDialog(); });
                         FormClsStat = true;
                     }
                     break;
@@ -382,6 +382,7 @@ namespace KC200H_Konfigurasyon
             CommPort = "";
             Communication = new System.Threading.Thread(new System.Threading.ThreadStart(ScanDevice));
             Communication.Priority = System.Threading.ThreadPriority.Highest;
+            Communication.IsBackground = true;
             Communication.Start();
             timer1.Enabled = true;
         }
