@@ -42,6 +42,10 @@ int ioctl(int fd, unsigned long request, ...)
     if (!real)
         real = (int (*)(int, unsigned long, ...))dlsym(RTLD_NEXT, "ioctl");
     if ((request == TIOCMGET || request == TIOCMSET || request == TIOCMBIS || request == TIOCMBIC) && is_pty(fd))
+    {
+        if (request == TIOCMGET)
+            *(int *)arg = 0;
         return 0;
+    }
     return real(fd, request, arg);
 }
