@@ -70,12 +70,12 @@ namespace KC200H_Konfigurasyon
         {
             if (File.Exists(FileName))
             {
-                FileStream FS = new FileStream(FileName, FileMode.Open, FileAccess.ReadWrite);
+                FileStream FS = new FileStream(FileName, FileMode.Open, FileAccess.Read);
                 MemoryStream MS = new MemoryStream();
                 MS.SetLength(FS.Length);
                 FS.Read(MS.GetBuffer(), 0, (int)FS.Length);
-                T Result = (T)CF.Deserialize(MS);
                 FS.Close();
+                T Result = (T)CF.Deserialize(MS);
                 MS.Close();
                 MS = null;
                 return Result;

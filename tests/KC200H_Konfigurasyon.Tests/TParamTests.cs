@@ -45,6 +45,7 @@ namespace KC200H_Konfigurasyon.Tests
             Assert.Equal("English", Read.Dil);
             Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(FileName), "BackupOf" + Path.GetFileName(FileName))));
             Assert.True(Form1.Write);
+            new TFileIO<TParam>(FileName).Write(Read, FileName);
         }
     }
 }
