@@ -335,6 +335,7 @@ namespace KC200H_Konfigurasyon
 
         public void SendMessage(TModbusMessage M)
         {
+            if (!Started) return;
             ready.WaitOne();
             Task = M;
             go.Set();
@@ -359,6 +360,7 @@ namespace KC200H_Konfigurasyon
                 {
                     ready.Set();
                     go.WaitOne();
+                    if (Stop) break;
                     int tryno = Task.TRY_COUNT;
 
                     bool gotIt = false;
@@ -433,6 +435,8 @@ namespace KC200H_Konfigurasyon
             }
             catch (Exception)
             {
+                Started = false;
+                sent.Set();
             }
         }
 

@@ -1,4 +1,5 @@
 using System.IO.Ports;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace KC200H_Konfigurasyon.Tests
@@ -69,9 +70,26 @@ namespace KC200H_Konfigurasyon.Tests
             using (Line Line = new Line(0))
             {
                 TModbus Comm = Open(Line);
-                Assert.Equal(TModbusResult.mrNORESPONSE, Read(Comm, 0, 1).Result);
+                TModbusMessage Mesaj = Read(Comm, 0, 1);
+                Assert.Equal(TModbusResult.mrNORESPONSE, Mesaj.Result);
                 Comm.Close();
+                Assert.Equal(8, Mesaj.Sent.Count);
             }
+        }
+
+        [Fact]
+        public async Task ALostLineReleasesEachSender()
+        {
+            TModbus Comm;
+            using (Line Line = new Line(3))
+                Comm = Open(Line);
+
+            Task<TModbusResult> Write = Task.Run(() => Comm.SendWord(1, 0x21, 0x55));
+            Assert.Same(Write, await Task.WhenAny(Write, Task.Delay(5000)));
+            Assert.Equal(TModbusResult.mrNORESPONSE, await Write);
+            Assert.False(Comm.Started);
+            Assert.Equal(TModbusResult.mrNORESPONSE, Read(Comm, 0, 1).Result);
+            Comm.Close();
         }
     }
 }
