@@ -268,9 +268,8 @@ namespace KC200H_Konfigurasyon
                     WarnMessage = MessageBox.Show("Cihaz bulundu. E-KC-200 KONFIGURASYON YAZILIMI açılıp, bu program kapatılacak. Onaylıyor musunuz?", "Uyarı", MessageBoxButtons.YesNo);
                     if (WarnMessage == DialogResult.Yes)
                     {
-                        MainForm.Form1P = new Form1();
                         FormHideStat = true;
-                        this.Invoke((MethodInvoker)delegate { MainForm.Form1P.ShowDialog(); });
+                        this.Invoke((MethodInvoker)delegate { MainForm.Form1P = new Form1(); MainForm.Form1P.ShowDialog(); });
                         FormClsStat = true;
                     }
                     break;
@@ -362,7 +361,7 @@ namespace KC200H_Konfigurasyon
 
                     if (deviceselect_pos < deviceequal_pos)
                     {
-                        if (Buf[deviceselect_pos + 1] == 0x4D)
+                        if (Buf[deviceselect_pos] == 0xde && Buf[deviceselect_pos + 1] == 0x4D)
                         {
                             CommPort = PortName;
                             DeviceType = 1; //E-KC-100
@@ -371,7 +370,7 @@ namespace KC200H_Konfigurasyon
                 }
                 ComList.Close();
             }
-            catch (Exception) { }
+            catch (Exception) { ComList.Close(); }
         }
 
         private void MainForm_Load(object sender, EventArgs e)
