@@ -278,32 +278,32 @@ namespace KC200H_Konfigurasyon
         /// </summary>
         public static string ConvertPackedtoASCII(short[] Ary, int length)
         {
-            int[] source = new int[length / 3];
-            char[] chArray = new char[4 * (length / 3)];
+            int[] groups = new int[length / 3];
+            char[] chars = new char[4 * (length / 3)];
             for (int index = 0; index < length; index += 3)
-                source[index / 3] = (int)Ary[index] << 16 & 16711680 | (int)Ary[index + 1] << 8 & 65280 |
+                groups[index / 3] = (int)Ary[index] << 16 & 16711680 | (int)Ary[index + 1] << 8 & 65280 |
                                     (int)Ary[index + 2] & (int)byte.MaxValue;
-            int num = chArray.Length;
-            for (int index = 0; index < chArray.Length; ++index)
+            int end = chars.Length;
+            for (int index = 0; index < chars.Length; ++index)
             {
                 // Character i takes the 6 bits of group i/4, most significant first. Values 0–31
                 // are raised by '@' (64); values 32–63 are kept. Example: 0x04,0x20,0x20 →
                 // 0x042020 → 1,2,0,32 → 'A','B','@',' '.
-                chArray[index] = (char)(source[index / 4] >> 6 * (3 - index % 4) & 63);
-                if ((int)chArray[index] >= 0 && (int)chArray[index] <= 31)
-                    chArray[index] += '@';
-                // num marks where the current run of spaces began, and any other character resets
+                chars[index] = (char)(groups[index / 4] >> 6 * (3 - index % 4) & 63);
+                if ((int)chars[index] >= 0 && (int)chars[index] <= 31)
+                    chars[index] += '@';
+                // end marks where the current run of spaces began, and any other character resets
                 // it, so only trailing spaces are cut: the example above returns "AB@".
-                if ((int)chArray[index] == 32)
+                if ((int)chars[index] == 32)
                 {
-                    if (num == chArray.Length)
-                        num = index;
+                    if (end == chars.Length)
+                        end = index;
                 }
                 else
-                    num = chArray.Length;
+                    end = chars.Length;
             }
 
-            return new string(chArray, 0, num);
+            return new string(chars, 0, end);
         }
 
         /// <summary>
@@ -312,41 +312,41 @@ namespace KC200H_Konfigurasyon
         /// </summary>
         public static short[] ConvertASCIItoPacked(string Value, int length)
         {
-            short[] numArray = new short[length];
-            char[] chArray1 = new char[4 * (length / 3)];
-            char[] chArray2 = Value.ToCharArray();
-            for (int index = 0; index < chArray2.Length; ++index)
+            short[] packed = new short[length];
+            char[] padded = new char[4 * (length / 3)];
+            char[] chars = Value.ToCharArray();
+            for (int index = 0; index < chars.Length; ++index)
             {
                 // This mirrors unpacking: 'A' (65) becomes 1 and '@' becomes 0, while codes up to
                 // 63, including space and digits, are kept.
-                if ((int)chArray2[index] > 63)
-                    chArray2[index] -= '@';
+                if ((int)chars[index] > 63)
+                    chars[index] -= '@';
             }
 
-            for (int index = 0; index < chArray1.Length; ++index)
+            for (int index = 0; index < padded.Length; ++index)
             {
                 // Short text is padded with spaces, which unpack as trailing spaces and are
                 // trimmed again.
-                if (index < chArray2.Length)
-                    chArray1[index] = chArray2[index];
+                if (index < chars.Length)
+                    padded[index] = chars[index];
                 else
-                    chArray1[index] = ' ';
+                    padded[index] = ' ';
             }
 
             // Four characters, each masked to 6 bits, form one group that is split high byte
             // first. "AB@" gives 1,2,0,32 → 0x04,0x20,0x20, and the four padding spaces give
             // 0x820820 → 0x82,0x08,0x20.
-            int num1 = (int)chArray1[0] << 18 & 16515072 | (int)chArray1[1] << 12 & 258048 | (int)chArray1[2] << 6 &
-                       4032 | (int)chArray1[3] & 63;
-            numArray[0] = (short)(num1 >> 16 & (int)byte.MaxValue);
-            numArray[1] = (short)(num1 >> 8 & (int)byte.MaxValue);
-            numArray[2] = (short)(num1 & (int)byte.MaxValue);
-            int num2 = (int)chArray1[4] << 18 & 16515072 | (int)chArray1[5] << 12 & 258048 |
-                       (int)chArray1[6] << 6 & 4032 | (int)chArray1[7] & 63;
-            numArray[3] = (short)(num2 >> 16 & (int)byte.MaxValue);
-            numArray[4] = (short)(num2 >> 8 & (int)byte.MaxValue);
-            numArray[5] = (short)(num2 & (int)byte.MaxValue);
-            return numArray;
+            int group1 = (int)padded[0] << 18 & 16515072 | (int)padded[1] << 12 & 258048 | (int)padded[2] << 6 &
+                       4032 | (int)padded[3] & 63;
+            packed[0] = (short)(group1 >> 16 & (int)byte.MaxValue);
+            packed[1] = (short)(group1 >> 8 & (int)byte.MaxValue);
+            packed[2] = (short)(group1 & (int)byte.MaxValue);
+            int group2 = (int)padded[4] << 18 & 16515072 | (int)padded[5] << 12 & 258048 |
+                       (int)padded[6] << 6 & 4032 | (int)padded[7] & 63;
+            packed[3] = (short)(group2 >> 16 & (int)byte.MaxValue);
+            packed[4] = (short)(group2 >> 8 & (int)byte.MaxValue);
+            packed[5] = (short)(group2 & (int)byte.MaxValue);
+            return packed;
         }
     }
 }
