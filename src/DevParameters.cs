@@ -68,7 +68,7 @@ namespace KC200H_Konfigurasyon
             // reads as eight '?' characters.
             DevParameters.TAG = new short[6];
             for (int index = 0; index < 6; ++index)
-                DevParameters.TAG[index] = (short)0xFF;
+                DevParameters.TAG[index] = 0xFF;
             DevParameters.MaxValues = new float[22];
             DevParameters.MinValues = new float[22];
             DevParameters.SpanValues = new float[22];
@@ -84,14 +84,14 @@ namespace KC200H_Konfigurasyon
             // Init resets only these settings; PV, SV, CUR, the Max/Min readings and the
             // calibration and command shorts keep their current values, which are zero on first
             // use.
-            DevParameters.InputType = (short)1;
+            DevParameters.InputType = 1;
             // Unit 32 takes the pass-through path in every converter, so values stay unchanged
             // until another unit is stored.
-            DevParameters.PVUnit = (short)32;
-            DevParameters.PVAlarm = (short)0;
-            DevParameters.RTConnType = (short)3;
-            DevParameters.SVUnit = (short)32;
-            DevParameters.CJType = (short)0;
+            DevParameters.PVUnit = 32;
+            DevParameters.PVAlarm = 0;
+            DevParameters.RTConnType = 3;
+            DevParameters.SVUnit = 32;
+            DevParameters.CJType = 0;
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace KC200H_Konfigurasyon
         /// </summary>
         public static float ConvertOhmValue(float Value, short Unit)
         {
-            if ((int)Unit != 163)
+            if (Unit != 163)
                 return Value;
             return Value / 1000f;
         }
@@ -203,7 +203,7 @@ namespace KC200H_Konfigurasyon
         /// </summary>
         public static float ConvertMilivoltValue(float Value, short Unit)
         {
-            if ((int)Unit != 58)
+            if (Unit != 58)
                 return Value;
             return Value / 1000f;
         }
@@ -215,11 +215,11 @@ namespace KC200H_Konfigurasyon
         /// </summary>
         public static float ConvertPVValue(float Value, short Unit)
         {
-            if ((int)DevParameters.InputType >= 0 && (int)DevParameters.InputType <= 19)
+            if (DevParameters.InputType >= 0 && DevParameters.InputType <= 19)
                 return DevParameters.ConvertTempValue(Value, Unit);
-            if ((int)DevParameters.InputType == 20)
+            if (DevParameters.InputType == 20)
                 return DevParameters.ConvertMilivoltValue(Value, Unit);
-            if ((int)DevParameters.InputType == 21)
+            if (DevParameters.InputType == 21)
                 return DevParameters.ConvertOhmValue(Value, Unit);
             return Value;
         }
@@ -245,14 +245,14 @@ namespace KC200H_Konfigurasyon
 
         public static float ConvertOhmValue1(float Value, short Unit)
         {
-            if ((int)Unit != 163)
+            if (Unit != 163)
                 return Value;
             return Value * 1000f;
         }
 
         public static float ConvertMilivoltValue1(float Value, short Unit)
         {
-            if ((int)Unit != 58)
+            if (Unit != 58)
                 return Value;
             return Value * 1000f;
         }
@@ -263,11 +263,11 @@ namespace KC200H_Konfigurasyon
         /// </summary>
         public static float ConvertPVValue1(float Value, short Unit)
         {
-            if ((int)DevParameters.InputType >= 0 && (int)DevParameters.InputType <= 19)
+            if (DevParameters.InputType >= 0 && DevParameters.InputType <= 19)
                 return DevParameters.ConvertTempValue1(Value, Unit);
-            if ((int)DevParameters.InputType == 20)
+            if (DevParameters.InputType == 20)
                 return DevParameters.ConvertMilivoltValue1(Value, Unit);
-            if ((int)DevParameters.InputType == 21)
+            if (DevParameters.InputType == 21)
                 return DevParameters.ConvertOhmValue1(Value, Unit);
             return Value;
         }
@@ -281,8 +281,7 @@ namespace KC200H_Konfigurasyon
             int[] groups = new int[length / 3];
             char[] chars = new char[4 * (length / 3)];
             for (int index = 0; index < length; index += 3)
-                groups[index / 3] = (int)Ary[index] << 16 & 16711680 | (int)Ary[index + 1] << 8 & 65280 |
-                                    (int)Ary[index + 2] & (int)byte.MaxValue;
+                groups[index / 3] = Ary[index] << 16 & 0xFF0000 | Ary[index + 1] << 8 & 0xFF00 | Ary[index + 2] & byte.MaxValue;
             int end = chars.Length;
             for (int index = 0; index < chars.Length; ++index)
             {
@@ -290,11 +289,11 @@ namespace KC200H_Konfigurasyon
                 // are raised by '@' (64); values 32–63 are kept. Example: 0x04,0x20,0x20 →
                 // 0x042020 → 1,2,0,32 → 'A','B','@',' '.
                 chars[index] = (char)(groups[index / 4] >> 6 * (3 - index % 4) & 63);
-                if ((int)chars[index] >= 0 && (int)chars[index] <= 31)
+                if (chars[index] >= 0 && chars[index] <= 31)
                     chars[index] += '@';
                 // end marks where the current run of spaces began, and any other character resets
                 // it, so only trailing spaces are cut: the example above returns "AB@".
-                if ((int)chars[index] == 32)
+                if (chars[index] == 32)
                 {
                     if (end == chars.Length)
                         end = index;
@@ -319,7 +318,7 @@ namespace KC200H_Konfigurasyon
             {
                 // This mirrors unpacking: 'A' (65) becomes 1 and '@' becomes 0, while codes up to
                 // 63, including space and digits, are kept.
-                if ((int)chars[index] > 63)
+                if (chars[index] > 63)
                     chars[index] -= '@';
             }
 
@@ -336,16 +335,16 @@ namespace KC200H_Konfigurasyon
             // Four characters, each masked to 6 bits, form one group that is split high byte
             // first. "AB@" gives 1,2,0,32 → 0x04,0x20,0x20, and the four padding spaces give
             // 0x820820 → 0x82,0x08,0x20.
-            int group1 = (int)padded[0] << 18 & 16515072 | (int)padded[1] << 12 & 258048 | (int)padded[2] << 6 &
-                       4032 | (int)padded[3] & 63;
-            packed[0] = (short)(group1 >> 16 & (int)byte.MaxValue);
-            packed[1] = (short)(group1 >> 8 & (int)byte.MaxValue);
-            packed[2] = (short)(group1 & (int)byte.MaxValue);
-            int group2 = (int)padded[4] << 18 & 16515072 | (int)padded[5] << 12 & 258048 |
-                       (int)padded[6] << 6 & 4032 | (int)padded[7] & 63;
-            packed[3] = (short)(group2 >> 16 & (int)byte.MaxValue);
-            packed[4] = (short)(group2 >> 8 & (int)byte.MaxValue);
-            packed[5] = (short)(group2 & (int)byte.MaxValue);
+            int group1 = padded[0] << 18 & 0xFC0000 | padded[1] << 12 & 0x3F000 | padded[2] << 6 & 0xFC0 |
+                         padded[3] & 63;
+            packed[0] = (short)(group1 >> 16 & byte.MaxValue);
+            packed[1] = (short)(group1 >> 8 & byte.MaxValue);
+            packed[2] = (short)(group1 & byte.MaxValue);
+            int group2 = padded[4] << 18 & 0xFC0000 | padded[5] << 12 & 0x3F000 |
+                         padded[6] << 6 & 0xFC0 | padded[7] & 63;
+            packed[3] = (short)(group2 >> 16 & byte.MaxValue);
+            packed[4] = (short)(group2 >> 8 & byte.MaxValue);
+            packed[5] = (short)(group2 & byte.MaxValue);
             return packed;
         }
     }
