@@ -29,14 +29,14 @@ namespace KC200H_Konfigurasyon
         private Label label3;
         private ListBox aciklamaListbox;
         private Timer timer1;
-        private System.ComponentModel.IContainer components = (System.ComponentModel.IContainer)null;
+        private System.ComponentModel.IContainer components = null;
 
         public ComLog()
         {
             this.InitializeComponent();
             ComLog.Message = new string[20];
             for (int index = 0; index < 20; ++index)
-                ComLog.Message[index] = (string)null;
+                ComLog.Message[index] = null;
             ComLog.Rx = new List<byte>();
             ComLog.Tx = new List<byte>();
             ComLog.index = -1;
@@ -120,12 +120,12 @@ namespace KC200H_Konfigurasyon
             this.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(583, 582);
-            this.Controls.Add((System.Windows.Forms.Control)this.label3);
-            this.Controls.Add((System.Windows.Forms.Control)this.aciklamaListbox);
-            this.Controls.Add((System.Windows.Forms.Control)this.label2);
-            this.Controls.Add((System.Windows.Forms.Control)this.gelenListbox);
-            this.Controls.Add((System.Windows.Forms.Control)this.label1);
-            this.Controls.Add((System.Windows.Forms.Control)this.gidenListbox);
+            this.Controls.Add(this.label3);
+            this.Controls.Add(this.aciklamaListbox);
+            this.Controls.Add(this.label2);
+            this.Controls.Add(this.gelenListbox);
+            this.Controls.Add(this.label1);
+            this.Controls.Add(this.gidenListbox);
             this.Name = "ComLog";
             this.Text = "ComLog";
             this.Load += new EventHandler(this.ComLog_Load);
@@ -147,7 +147,7 @@ namespace KC200H_Konfigurasyon
             {
                 ComLog.index = 0;
                 for (int index = 0; index < 20; ++index)
-                    ComLog.Message[index] = (string)null;
+                    ComLog.Message[index] = null;
             }
             ComLog.Message[ComLog.index] = Msg;
         }
@@ -156,16 +156,16 @@ namespace KC200H_Konfigurasyon
         {
             this.gelenListbox.Items.Clear();
             for (int index = 0; index < ComLog.Rx.Count; ++index)
-                this.gelenListbox.Items.Add((object)ComLog.Rx[index]);
+                this.gelenListbox.Items.Add(ComLog.Rx[index]);
             this.gidenListbox.Items.Clear();
             for (int index = 0; index < ComLog.Tx.Count; ++index)
-                this.gidenListbox.Items.Add((object)ComLog.Tx[index]);
+                this.gidenListbox.Items.Add(ComLog.Tx[index]);
             this.aciklamaListbox.Items.Clear();
             for (int index = 0; index < 20; ++index)
             {
                 if (ComLog.Message[index] == null)
                     break;
-                this.aciklamaListbox.Items.Add((object)ComLog.Message[index]);
+                this.aciklamaListbox.Items.Add(ComLog.Message[index]);
             }
         }
 

@@ -317,7 +317,7 @@ namespace KC200H_Konfigurasyon
             ushort current;
             for (int i = 0; i < Data.Count; i++)
             {
-                current = (ushort)Data[i];
+                current = Data[i];
                 Crc ^= current;
                 for (int j = 0; j < 8; j++)
                 {
@@ -328,7 +328,7 @@ namespace KC200H_Konfigurasyon
                 }
             }
             if (what == 1)
-                return (ushort)((ushort)(Crc & 0xFF00) / 0x100);
+                return (ushort)((Crc & 0xFF00) / 0x100);
             else
                 return (ushort)(Crc & 0x00FF);
         }
