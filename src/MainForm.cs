@@ -212,7 +212,6 @@ namespace KC200H_Konfigurasyon
         {
             bool Flag = false;
 
-            Ports = new string[System.IO.Ports.SerialPort.GetPortNames().Length];
             Ports = System.IO.Ports.SerialPort.GetPortNames();
             WarnMessage = DialogResult.None;
             ScanStat = true;
@@ -240,7 +239,6 @@ namespace KC200H_Konfigurasyon
                 if (DeviceType != 0)
                     Flag = true;
 
-                Ports = new string[System.IO.Ports.SerialPort.GetPortNames().Length];
                 Ports = System.IO.Ports.SerialPort.GetPortNames();
             }
 

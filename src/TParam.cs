@@ -7,7 +7,6 @@
  */
 using System;
 using System.IO;
-using System.Threading;
 using System.Xml.Serialization;
 
 namespace KC200H_Konfigurasyon
@@ -44,15 +43,9 @@ namespace KC200H_Konfigurasyon
 
         public void WriteToFileDirect()
         {
-            object lockerParam = Form1.lockerParam;
-            Monitor.Enter(lockerParam);
-            try
+            lock (Form1.lockerParam)
             {
                 new TFileIO<TParam>(TParam.FileName()).Write(this);
-            }
-            finally
-            {
-                Monitor.Exit(lockerParam);
             }
         }
 

@@ -69,8 +69,7 @@ namespace KC200H_Konfigurasyon
 
         public void AddFloat(float Value)
         {
-            byte[] Helper = new byte[4];
-            Helper = BitConverter.GetBytes(Value);
+            byte[] Helper = BitConverter.GetBytes(Value);
 
             Sent.Add(Helper[3]);
             Sent.Add(Helper[2]);
@@ -244,7 +243,6 @@ namespace KC200H_Konfigurasyon
             ready = new AutoResetEvent(false);
             go = new AutoResetEvent(false);
             sent = new AutoResetEvent(false);
-            Ports = new string[SerialPort.GetPortNames().Length];
             Ports = SerialPort.GetPortNames();
         }
 
