@@ -323,27 +323,27 @@ namespace KC200H_Konfigurasyon
 
         private void FindKC100(string PortName)
         {
-            System.IO.Ports.SerialPort ComList;
+            System.IO.Ports.SerialPort Port;
             List<byte> Buf = new List<byte>();
 
             long start_time, now_time;
             int deviceselect_pos = 0;
             int deviceequal_pos = 0;
 
-            ComList = new System.IO.Ports.SerialPort(PortName, 1200, System.IO.Ports.Parity.Even, 8, System.IO.Ports.StopBits.One);
-            if (ComList.IsOpen) ComList.Close();
+            Port = new System.IO.Ports.SerialPort(PortName, 1200, System.IO.Ports.Parity.Even, 8, System.IO.Ports.StopBits.One);
+            if (Port.IsOpen) Port.Close();
             try
             {
-                ComList.Open();
+                Port.Open();
 
                 start_time = DateTime.Now.Ticks;
                 now_time = start_time;
 
-                for (; now_time - start_time < 10000000 ; now_time = DateTime.Now.Ticks) ;
+                for (; now_time - start_time < TimeSpan.TicksPerSecond ; now_time = DateTime.Now.Ticks) ;
 
-                while (ComList.BytesToRead > 0)
+                while (Port.BytesToRead > 0)
                 {
-                    Buf.Add((byte)ComList.ReadByte());
+                    Buf.Add((byte)Port.ReadByte());
                     if (Buf.Count > 20) break;
                 }
 
@@ -366,9 +366,9 @@ namespace KC200H_Konfigurasyon
                         }
                     }
                 }
-                ComList.Close();
+                Port.Close();
             }
-            catch (Exception) { ComList.Close(); }
+            catch (Exception) { Port.Close(); }
         }
 
         private void MainForm_Load(object sender, EventArgs e)
